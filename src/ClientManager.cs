@@ -253,8 +253,7 @@ namespace AlwaysOnServer
             {
                 Game1.exitActiveMenu();
                 Game1.addHUDMessage(new HUDMessage("Kamu batal tidur!", 2));
-                // Host only logs cancels, so this does not remove the player from its sleeping
-                // list.
+                // The host takes the player off its sleeping list.
                 ModEntry.Instance.Helper.Multiplayer.SendMessage("inbed_cancel", "PlayerSleepStatus", new[] { ModEntry.Instance.ModManifest.UniqueID });
                 ModEntry.Instance.Monitor.Log("[DIALOG] Pemain memilih NO", LogLevel.Info);
             }

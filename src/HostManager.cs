@@ -22,8 +22,7 @@ namespace AlwaysOnServer
         private int lastTime = -1; // Simpan waktu terakhir sebelum di-stop
 
         /// <summary>
-        /// Entries are never removed, so a cancel or a disconnect keeps an ID here, and the count
-        /// can exceed the players actually in bed.
+        /// Emptied once the go-ahead is sent; a cancel or a disconnect takes the player off.
         /// </summary>
         private List<long> SleepingClients = new List<long>(); // ✅ Menyimpan daftar ID pemain yang sudah tidur
 
@@ -69,6 +68,7 @@ namespace AlwaysOnServer
                 .Select(p => p.UniqueMultiplayerID)
                 .ToArray();
             _monitor.Log($"Player {e.Peer.PlayerID} left the game.", LogLevel.Info);
+            SleepingClients.Remove(e.Peer.PlayerID);
 
             //send client left message
             ModEntry.Instance.SendMassageToClient(
@@ -96,7 +96,7 @@ namespace AlwaysOnServer
             else
             {
                 _monitor.Log("[HOST] Ada pemain lain yang online. Waktu berjalan normal.", LogLevel.Info);
-                Game1.shouldTimePass(false);
+                Game1.shouldTimePass(true);
             }
         }
 
@@ -129,6 +129,7 @@ namespace AlwaysOnServer
                 if (result == "inbed_cancel")
                 {
                     _monitor.Log($"[HOST] Pemain {e.FromPlayerID} membatalkan tidur.", LogLevel.Info);
+                    SleepingClients.Remove(e.FromPlayerID);
                 }
             }
 
@@ -146,8 +147,6 @@ namespace AlwaysOnServer
         /// </summary>
         private void CheckAllClientsSleeping()
         {
-            // Compares counts, not IDs: a departed player still listed plus one missing sleeper
-            // can still add up to a match.
             List<Farmer> Clients = Game1.getOnlineFarmers().Where(p => !p.IsMainPlayer).ToList();
             int totalClients = Clients.Count; // Jumlah pemain online selain Host
             if (SleepingClients.Count == totalClients)
@@ -156,6 +155,7 @@ namespace AlwaysOnServer
                 // Broadcast to every peer running this mod; clients act on it only when their
                 // custom dialog is open.
                 _helper.Multiplayer.SendMessage("Host Ready to Advance Day", "AdvanceDay", new[] { ModEntry.Instance.ModManifest.UniqueID });
+                SleepingClients.Clear();
             }
             else
             {
