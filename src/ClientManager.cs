@@ -26,6 +26,7 @@ namespace AlwaysOnServer
 
         public void Initialize()
         {
+            _helper.Events.GameLoop.UpdateTicked += (sender, e) => UpdateReadyCheckDialogMessage();
         }
 
         /// <summary>
@@ -109,13 +110,20 @@ namespace AlwaysOnServer
         }
 
         /// <summary>
-        /// Method to always replace dialog box with readycheck dialog box
+        /// Method to replace dialog box with readycheck dialog box, until that closes to no menu,
         /// and sned sleep state to host as client
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void SendSleepStatusToHost(object sender, MenuChangedEventArgs e)
         {
+            // Closed (No button or otherwise): OnReadyCheckDialogClosed reports the cancel
+            if (e.OldMenu is CustomReadyCheckDialog && e.NewMenu == null)
+            {
+                _helper.Events.Display.MenuChanged -= SendSleepStatusToHost;
+                return;
+            }
+
             //check current menu open is readychecgdialog or not
             if (!(Game1.activeClickableMenu is CustomReadyCheckDialog))
             {
