@@ -52,13 +52,19 @@ namespace StardewModdingAPI
                     helper.Events.GameLoop.SaveLoaded?.Invoke(null, new SaveLoadedEventArgs());
                     break;
                 case "join":
-                    Game1.onlineFarmers.Add(new Farmer { UniqueMultiplayerID = long.Parse(words[1]) });
-                    helper.Events.Multiplayer.PeerContextReceived?.Invoke(null, new(new(long.Parse(words[1]))));
+                {
+                    long id = long.Parse(words[1]);
+                    Game1.onlineFarmers.Add(new Farmer { UniqueMultiplayerID = id });
+                    helper.Events.Multiplayer.PeerContextReceived?.Invoke(null, new(new(id)));
                     break;
+                }
                 case "leave":
-                    Game1.onlineFarmers.RemoveAll(f => f.UniqueMultiplayerID == long.Parse(words[1]));
-                    helper.Events.Multiplayer.PeerDisconnected?.Invoke(null, new(new(long.Parse(words[1]))));
+                {
+                    long id = long.Parse(words[1]);
+                    Game1.onlineFarmers.RemoveAll(f => f.UniqueMultiplayerID == id);
+                    helper.Events.Multiplayer.PeerDisconnected?.Invoke(null, new(new(id)));
                     break;
+                }
                 case "msg":
                     helper.Events.Multiplayer.ModMessageReceived?.Invoke(null, new(long.Parse(words[1]), manifest.UniqueID, words[2], words.Length > 3 ? words[3] : ""));
                     break;

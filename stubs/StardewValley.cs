@@ -20,7 +20,7 @@ namespace StardewValley
         internal static bool timePasses;
         internal static List<Farmer> onlineFarmers = new();
 
-        public bool IsSaving { get; set; }
+        public bool IsSaving { get; }
 
         public static List<Farmer> getOnlineFarmers() => onlineFarmers;
 
