@@ -63,9 +63,9 @@ namespace AlwaysOnServer
         }
 
         /// <summary>
-        /// Runs on a background task; IsSaving is checked before the three-second wait, not after
-        /// it, so a save that starts during the wait is not seen. Game1.NewDay is then called from
-        /// that task rather than the game thread.
+        /// Runs on a background task; IsSaving is checked after the three-second wait, so a save
+        /// that starts during the wait is seen. Game1.NewDay is then called from that task rather
+        /// than the game thread.
         /// </summary>
         public void DelayedNewDay()
         {
@@ -77,14 +77,14 @@ namespace AlwaysOnServer
 
                 Monitor.Log("[SYSTEM] Memulai proses pergantian hari...", LogLevel.Info);
 
+                await Task.Delay(3000); // Jeda 3 detik untuk memastikan DialogueBox sudah tidak muncul
+
                 //check is game in process of saving new day
                 if (Game1.game1 != null && Game1.game1.IsSaving)
                 {
                     Monitor.Log("[SYSTEM] Hari sudah dalam proses berganti. Skip eksekusi.", LogLevel.Warn);
                     return;
                 }
-
-                await Task.Delay(3000); // Jeda 3 detik untuk memastikan DialogueBox sudah tidak muncul
 
                 Monitor.Log("[SYSTEM] Menjalankan Game1.NewDay(0f)...", LogLevel.Info);
                 Game1.NewDay(0f);
