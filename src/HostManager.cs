@@ -38,7 +38,7 @@ namespace AlwaysOnServer
             _helper.Events.Multiplayer.PeerDisconnected += OnPlayerLeft;
         }
 
-        private void OnPlayerJoined(object sender, PeerContextReceivedEventArgs e)
+        public void OnPlayerJoined(object sender, PeerContextReceivedEventArgs e)
         {
             if (!Context.IsMultiplayer)
             {
@@ -59,7 +59,7 @@ namespace AlwaysOnServer
             Task.Delay(1000).ContinueWith(_ => CheckIfOnlyHostOnline());
         }
 
-        private void OnPlayerLeft(object sender, PeerDisconnectedEventArgs e)
+        public void OnPlayerLeft(object sender, PeerDisconnectedEventArgs e)
         {
             var players = Game1.getOnlineFarmers();
             // Read after the disconnect event, so the list is taken from whoever getOnlineFarmers

@@ -44,6 +44,20 @@ namespace AlwaysOnServer
         {
             Monitor.Log("[Always On Server] Permainan dimulai, inisialisasi mod...", LogLevel.Info);
 
+            // Take off the handlers that a save loaded earlier in this session attached, so none runs twice
+            if (_hostManager != null)
+            {
+                Helper.Events.Multiplayer.ModMessageReceived -= _hostManager.OnMessageHostReceived;
+                Helper.Events.GameLoop.UpdateTicked -= _hostManager.OnUpdateTicked;
+                Helper.Events.Multiplayer.PeerContextReceived -= _hostManager.OnPlayerJoined;
+                Helper.Events.Multiplayer.PeerDisconnected -= _hostManager.OnPlayerLeft;
+            }
+            if (_clientManager != null)
+            {
+                Helper.Events.Multiplayer.ModMessageReceived -= _clientManager.OnMessageClientReceived;
+                Helper.Events.Display.MenuChanged -= _clientManager.OnMenuChanged;
+            }
+
             if (Context.IsMainPlayer) // ✅ pastikan hanya dijalankan oleh Host
             {
                 Monitor.Log("[Always On Server] Memulai sebagai Host.", LogLevel.Info);

@@ -85,6 +85,10 @@ namespace AlwaysOnServer.Tests
 
             Assert.Contains("Menjalankan Game1.NewDay(0f)...", output);
             Assert.Contains("[game] day 2 begins", output);
+
+            output = Game.Play("load host", "load host", "join 2", "msg 2 ExecuteNewDay execute_new_day", "wait 3500");
+            Assert.Single(output.Split('\n'), l => l.StartsWith("[send] WelcomeMessage"));
+            Assert.Single(output.Split('\n'), l => l.StartsWith("[game] day"));
         }
     }
 }
