@@ -61,10 +61,9 @@ namespace AlwaysOnServer
 
         public void OnPlayerLeft(object sender, PeerDisconnectedEventArgs e)
         {
-            var players = Game1.getOnlineFarmers();
             // Read after the disconnect event, so the list is taken from whoever getOnlineFarmers
             // still returns at that moment.
-            long[] remainingPlayerIds = players
+            long[] remainingPlayerIds = Game1.getOnlineFarmers()
                 .Select(p => p.UniqueMultiplayerID)
                 .ToArray();
             _monitor.Log($"Player {e.Peer.PlayerID} left the game.", LogLevel.Info);
@@ -86,9 +85,8 @@ namespace AlwaysOnServer
         {
             _monitor.Log("[HOST] Memeriksa jumlah pemain online...", LogLevel.Info);
 
-            var players = Game1.getOnlineFarmers();
             // Jika hanya Host yang online
-            if (players.Count == 1 && Context.IsMainPlayer)
+            if (Game1.getOnlineFarmers().Count == 1 && Context.IsMainPlayer)
             {
                 _monitor.Log("[HOST] Hanya Host yang online. Menghentikan waktu...", LogLevel.Info);
                 Game1.shouldTimePass(false);
@@ -147,8 +145,7 @@ namespace AlwaysOnServer
         /// </summary>
         private void CheckAllClientsSleeping()
         {
-            List<Farmer> Clients = Game1.getOnlineFarmers().Where(p => !p.IsMainPlayer).ToList();
-            int totalClients = Clients.Count; // Jumlah pemain online selain Host
+            int totalClients = Game1.getOnlineFarmers().Count(p => !p.IsMainPlayer); // Jumlah pemain online selain Host
             if (SleepingClients.Count == totalClients)
             {
                 _monitor.Log("[HOST] Semua Client sudah tidur.", LogLevel.Info);
