@@ -177,8 +177,6 @@ namespace AlwaysOnServer
                 // on a client because DelayedNewDay checks IsMainPlayer.
                 _helper.Multiplayer.SendMessage("execute_new_day", "ExecuteNewDay", new[] { ModEntry.Instance.ModManifest.UniqueID });
                 ModEntry.Instance.DelayedNewDay();
-                // **Hapus event setelah dijalankan agar tidak berulang ulang**
-                _helper.Events.Display.MenuChanged -= ExecuteNewDay;
             }
 
             // **Hapus event setelah dijalankan agar tidak berulang ulang**
