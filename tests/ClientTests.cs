@@ -8,13 +8,13 @@ namespace AlwaysOnServer.Tests
         private static readonly string[] InBed = ["load client", "menu dialogue", "menu ready"];
 
         [Fact]
-        public void C1_StartsAsClient()
+        public void StartsAsClient()
         {
             Assert.Contains("[INFO] [Always On Server] Memulai sebagai Client.", Game.Play("load client"));
         }
 
         [Fact]
-        public void C2_ShowsTheHostsMessages()
+        public void ShowsTheHostsMessages()
         {
             string output = Game.Play("load client",
                 "msg 1 WelcomeMessage Welcome to the server, Player 2!",
@@ -26,7 +26,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void C3_PutsItsOwnReadyDialogInPlaceWhenThePlayerGoesToBed()
+        public void PutsItsOwnReadyDialogInPlaceWhenThePlayerGoesToBed()
         {
             string output = Game.Play(InBed);
 
@@ -35,7 +35,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void C4_ReportsADeclinedBed()
+        public void ReportsADeclinedBed()
         {
             string output = Game.Play("load client", "menu dialogue", "menu none");
 
@@ -45,7 +45,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void C5_NoButtonClosesTheReadyDialogForGood()
+        public void NoButtonClosesTheReadyDialogForGood()
         {
             string output = Game.Play([.. InBed, "click 640 430"]);
 
@@ -56,7 +56,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void C6_DrawsTheReadyDialog()
+        public void DrawsTheReadyDialog()
         {
             string output = Game.Play([.. InBed, "draw"]);
 
@@ -67,7 +67,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void C7_TakesOnlyTheHostsGoAhead()
+        public void TakesOnlyTheHostsGoAhead()
         {
             string output = Game.Play([.. InBed, "msg 1 AdvanceDay Host Ready", "msg 1 AdvanceDay Host Ready to Advance Day", "wait 100"]);
 
@@ -78,7 +78,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void C8_ShowsHowManyAreInBed()
+        public void ShowsHowManyAreInBed()
         {
             string output = Game.Play("load client", "menu ready", "tick", "draw");
 

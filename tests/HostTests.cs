@@ -5,7 +5,7 @@ namespace AlwaysOnServer.Tests
     public class HostTests
     {
         [Fact]
-        public void H1_StartsAsHost()
+        public void StartsAsHost()
         {
             string output = Game.Play("load host");
 
@@ -14,7 +14,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void H2_GreetsEachPlayerWhoJoins()
+        public void GreetsEachPlayerWhoJoins()
         {
             string output = Game.Play("load host", "join 2", "join 3", "wait 1200");
 
@@ -25,7 +25,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void H3_TellsTheOthersWhoLeft()
+        public void TellsTheOthersWhoLeft()
         {
             string output = Game.Play("load host", "join 2", "join 3", "leave 3", "leave 2", "wait 1200");
 
@@ -35,7 +35,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void H4_HoldsTheClockOnlyWhileTheHostIsAlone()
+        public void HoldsTheClockOnlyWhileTheHostIsAlone()
         {
             string output = Game.Play("load host", "tick 3", "join 2", "wait 1200", "tick 2", "leave 2", "wait 1200", "tick 2");
 
@@ -45,7 +45,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void H5_GivesTheGoAheadWhenAllAreInBed_AndCountsEachNightAfresh()
+        public void GivesTheGoAheadWhenAllAreInBed_AndCountsEachNightAfresh()
         {
             string output = Game.Play("load host", "join 2", "join 3", "wait 1200",
                 "msg 2 PlayerSleepStatus inbed_ok", "msg 3 PlayerSleepStatus inbed_ok",
@@ -59,7 +59,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void H5_NoLongerCountsAPlayerWhoCancels_AndIgnoresAnUnknownStatus()
+        public void NoLongerCountsAPlayerWhoCancels_AndIgnoresAnUnknownStatus()
         {
             string output = Game.Play("load host", "join 2", "join 3", "wait 1200",
                 "msg 2 PlayerSleepStatus inbed_ok", "msg 2 PlayerSleepStatus inbed_cancel",
@@ -70,7 +70,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void H5_NoLongerCountsAPlayerWhoLeft()
+        public void NoLongerCountsAPlayerWhoLeft()
         {
             string output = Game.Play("load host", "join 2", "join 3", "wait 1200",
                 "msg 2 PlayerSleepStatus inbed_ok", "leave 2", "msg 3 PlayerSleepStatus inbed_ok", "wait 1200");
@@ -79,7 +79,7 @@ namespace AlwaysOnServer.Tests
         }
 
         [Fact]
-        public void H6_StartsTheNewDayWhenAClientAsks()
+        public void StartsTheNewDayWhenAClientAsks()
         {
             string output = Game.Play("load host", "msg 2 ExecuteNewDay execute_new_day", "wait 3500");
 
